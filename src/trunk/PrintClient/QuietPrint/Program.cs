@@ -257,11 +257,11 @@ namespace QuietPrint
 
                 if (printOrientation != null && printOrientation.ToLower().Equals("landscape"))
                 {
-                    worksheet.PageSetup.Orientation = Excel.XlPageOrientation.xlPortrait;
+                    worksheet.PageSetup.Orientation = Excel.XlPageOrientation.xlLandscape;
                 }
                 else
                 {
-                    worksheet.PageSetup.Orientation = Excel.XlPageOrientation.xlLandscape;
+                    worksheet.PageSetup.Orientation = Excel.XlPageOrientation.xlPortrait;
                 }
                 
 
