@@ -74,7 +74,7 @@ namespace QuietPrint
 
                 string printer = null;
 
-                if (args.Length > 1)
+                if (args.Length > 2)
                 {
                     printer = args[2];
                 }
